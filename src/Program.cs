@@ -1,0 +1,143 @@
+/*
+ * The console start: creates the stores over the data root (FORTUNEKIT_DATA, else
+ * LocalApplicationData/FortuneKit), initialises both stores and runs one command per use case,
+ * printing its result as indented JSON. With no command it takes the startup route. A failure
+ * prints its message on stderr and exits 1.
+ */
+using System.Text.Encodings.Web;
+using System.Text.Json;
+using System.Text.Json.Serialization;
+using FortuneKit.Application.Customers;
+using FortuneKit.Application.Operations;
+using FortuneKit.Application.Practice;
+using FortuneKit.Application.Startup;
+
+var json = new JsonSerializerOptions(JsonSerializerDefaults.Web)
+{
+    WriteIndented = true,
+    Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping,
+    Converters = { new JsonStringEnumConverter() },
+};
+
+var dataRoot = Environment.GetEnvironmentVariable("FORTUNEKIT_DATA") is { Length: > 0 } root
+    ? root
+    : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "FortuneKit");
+var databaseFile = Path.Combine(dataRoot, "fortunekit.db");
+var connectionString = $"Data Source={databaseFile};Pooling=False";
+
+ICustomerRepository customers = new SqliteCustomerRepository(connectionString);
+IPracticeRepository practice = new SqlitePracticeRepository(connectionString);
+IAppStateStore appState = new JsonAppStateStore(Path.Combine(dataRoot, "app-state.json"));
+IPractitionerProfileStore profiles = new JsonPractitionerProfileStore(
+    Path.Combine(dataRoot, "practitioner-profile.json"), new PractitionerProfile("", "", "", "", "", ""));
+
+try
+{
+    Directory.CreateDirectory(dataRoot);
+    await new InitializeCustomerStoreUseCase(customers).ExecuteAsync();
+    await new InitializePracticeStoreUseCase(practice).ExecuteAsync();
+
+    object? result = Optional(0) switch
+    {
+        null => await StartupAsync(),
+        "customer-create" => await new CreateCustomerUseCase(customers).ExecuteAsync(Read<CreateCustomerRequest>(1)),
+        "customer-update" => await new UpdateCustomerUseCase(customers).ExecuteAsync(Read<UpdateCustomerRequest>(1)),
+        "customer-delete" => await DeletedAsync(new DeleteCustomerUseCase(customers).ExecuteAsync(args[1])),
+        "customer-get" => await new GetCustomerUseCase(customers).ExecuteAsync(args[1]),
+        "customer-search" => await new SearchCustomersUseCase(customers).ExecuteAsync(
+            Optional(1) is null ? new CustomerSearchQuery() : Read<CustomerSearchQuery>(1)),
+        "session-create" => await new CreateReadingSessionUseCase(customers).ExecuteAsync(Read<CreateReadingSessionRequest>(1)),
+        "session-list" => await new ListReadingSessionsUseCase(customers).ExecuteAsync(Optional(1) ?? "", int.Parse(Optional(2) ?? "100")),
+        "session-page" => await new ListReadingSessionsUseCase(customers).ExecutePageAsync(args[1], int.Parse(args[2]), int.Parse(args[3])),
+        "appointment-create" => await new CreateAppointmentUseCase(practice).ExecuteAsync(Read<CreateAppointmentRequest>(1)),
+        "appointment-update" => await new UpdateAppointmentUseCase(practice).ExecuteAsync(Read<UpdateAppointmentRequest>(1)),
+        "appointment-delete" => await DeletedAsync(new DeleteAppointmentUseCase(practice).ExecuteAsync(args[1])),
+        "appointment-list" => await new ListAppointmentsUseCase(practice).ExecuteAsync(int.Parse(Optional(1) ?? "50")),
+        "appointment-search" => await new ListAppointmentsUseCase(practice).SearchAsync(
+            Optional(1) is null ? new AppointmentSearchQuery() : Read<AppointmentSearchQuery>(1)),
+        "revenue-summary" => await new GetRevenueSummaryUseCase(practice).ExecuteAsync(),
+        "revenue-monthly" => await new GetMonthlyRevenueUseCase(practice).ExecuteAsync(int.Parse(Optional(1) ?? "12")),
+        "profile" => profiles.Load(),
+        "profile-save" => Then(() => profiles.Save(Read<PractitionerProfile>(1)), profiles.Load),
+        "settings" => Settings(),
+        "settings-set" => Then(() => SetSetting(args[1], args[2]), Settings),
+        "first-run-reset" => Then(appState.ResetFirstRun, Settings),
+        _ => throw new ArgumentException($"不明なコマンドです: {args[0]}"),
+    };
+
+    Console.WriteLine(JsonSerializer.Serialize(result, json));
+    return 0;
+}
+catch (IndexOutOfRangeException)
+{
+    Console.Error.WriteLine("引数が足りません。README のコマンド例を参照してください。");
+    return 1;
+}
+catch (Exception exception)
+{
+    Console.Error.WriteLine(exception.Message);
+    return 1;
+}
+
+string? Optional(int index) => args.Length > index ? args[index] : null;
+
+T Read<T>(int index) => JsonSerializer.Deserialize<T>(args[index], json)
+    ?? throw new ArgumentException("JSON が空です。");
+
+async Task<object> DeletedAsync(Task deletion)
+{
+    await deletion;
+    return new { Deleted = args[1] };
+}
+
+object? Then(Action action, Func<object?> result)
+{
+    action();
+    return result();
+}
+
+object Settings() => new
+{
+    FirstRunCompleted = appState.IsFirstRunCompleted(),
+    LastPdfFolder = appState.GetLastPdfFolder(),
+    AskPdfLocationEachTime = appState.GetAskPdfLocationEachTime(),
+    ReportDesignThemeId = appState.GetReportDesignThemeId(),
+    Themes = ReportDesignThemeCatalog.All,
+};
+
+void SetSetting(string key, string value)
+{
+    switch (key)
+    {
+        case "pdf-folder": appState.SetLastPdfFolder(value); break;
+        case "ask-pdf-location": appState.SetAskPdfLocationEachTime(bool.Parse(value)); break;
+        case "report-theme": appState.SetReportDesignThemeId(value); break;
+        default: throw new ArgumentException($"不明な設定です: {key}");
+    }
+}
+
+async Task<object> StartupAsync()
+{
+    if (appState.IsFirstRunCompleted())
+    {
+        return new
+        {
+            Route = StartupRoute.Dashboard,
+            CustomerCount = await customers.CountAsync(),
+            Revenue = await new GetRevenueSummaryUseCase(practice).ExecuteAsync(),
+            UpcomingAppointments = await new ListAppointmentsUseCase(practice).ExecuteAsync(5),
+        };
+    }
+
+    var diagnostics = new
+    {
+        Route = StartupRoute.FirstRunDiagnostics,
+        DataRoot = dataRoot,
+        DatabaseFile = databaseFile,
+        DatabaseExists = File.Exists(databaseFile),
+        CustomerCount = await customers.CountAsync(),
+    };
+
+    appState.MarkFirstRunCompleted();
+    return diagnostics;
+}

@@ -1,0 +1,30 @@
+/*
+ * Gives each test a data root in a new temporary folder, deleted when the test ends, and runs the
+ * built start over it.
+ */
+using System.Diagnostics;
+
+namespace FortuneKit.Tests;
+
+public abstract class DataRootTest : IDisposable
+{
+    protected string Root { get; } = Directory.CreateTempSubdirectory("fortunekit-").FullName;
+
+    protected string ConnectionString => $"Data Source={Path.Combine(Root, "fortunekit.db")};Pooling=False";
+
+    protected (int ExitCode, string Output) Run(params string[] args)
+    {
+        var start = new ProcessStartInfo("dotnet", [Path.Combine(AppContext.BaseDirectory, "FortuneKit.dll"), .. args])
+        {
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+            Environment = { ["FORTUNEKIT_DATA"] = Root },
+        };
+        using var process = Process.Start(start)!;
+        var output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
+        process.WaitForExit();
+        return (process.ExitCode, output);
+    }
+
+    public void Dispose() => Directory.Delete(Root, true);
+}
