@@ -30,6 +30,7 @@ IPracticeRepository practice = new SqlitePracticeRepository(connectionString);
 IAppStateStore appState = new JsonAppStateStore(Path.Combine(dataRoot, "app-state.json"));
 IPractitionerProfileStore profiles = new JsonPractitionerProfileStore(
     Path.Combine(dataRoot, "practitioner-profile.json"), new PractitionerProfile("", "", "", "", "", ""));
+var reportRenderer = new SkiaReadingReportRenderer();
 
 try
 {
@@ -57,6 +58,8 @@ try
             Optional(1) is null ? new AppointmentSearchQuery() : Read<AppointmentSearchQuery>(1)),
         "revenue-summary" => await new GetRevenueSummaryUseCase(practice).ExecuteAsync(),
         "revenue-monthly" => await new GetMonthlyRevenueUseCase(practice).ExecuteAsync(int.Parse(Optional(1) ?? "12")),
+        "report-export" => await ExportReportAsync(),
+        "report-preview" => await PreviewReportAsync(),
         "profile" => profiles.Load(),
         "profile-save" => Then(() => profiles.Save(Read<PractitionerProfile>(1)), profiles.Load),
         "settings" => Settings(),
@@ -114,6 +117,49 @@ void SetSetting(string key, string value)
         case "report-theme": appState.SetReportDesignThemeId(value); break;
         default: throw new ArgumentException($"不明な設定です: {key}");
     }
+}
+
+// A request without a profile or theme takes the stored ones; an empty folder takes the last PDF
+// folder, unless the settings ask for the location each time.
+ReportExportRequest ReadReportRequest()
+{
+    var request = Read<ReportExportRequest>(1);
+    request = request with
+    {
+        Profile = request.Profile ?? profiles.Load(),
+        DesignThemeId = request.DesignThemeId ?? appState.GetReportDesignThemeId(),
+    };
+
+    if (!string.IsNullOrEmpty(request.OutputDirectory))
+    {
+        return request;
+    }
+
+    return appState.GetAskPdfLocationEachTime() || appState.GetLastPdfFolder() == ""
+        ? throw new ArgumentException("保存先フォルダ（outputDirectory）を指定してください。")
+        : request with { OutputDirectory = appState.GetLastPdfFolder() };
+}
+
+async Task<ReportExportResultDto> ExportReportAsync()
+{
+    var result = await new ExportPdfReportUseCase(reportRenderer).ExecuteAsync(ReadReportRequest());
+    appState.SetLastPdfFolder(Path.GetDirectoryName(Path.GetFullPath(result.OutputPath))!);
+    return result;
+}
+
+async Task<List<string>> PreviewReportAsync()
+{
+    var request = ReadReportRequest();
+    var pages = await reportRenderer.RenderPagesAsync(request);
+    Directory.CreateDirectory(request.OutputDirectory);
+    var paths = pages.Select((_, index) => Path.GetFullPath(Path.Combine(request.OutputDirectory, $"page-{index + 1}.png"))).ToList();
+
+    for (var i = 0; i < pages.Count; i++)
+    {
+        File.WriteAllBytes(paths[i], pages[i]);
+    }
+
+    return paths;
 }
 
 async Task<object> StartupAsync()
