@@ -31,6 +31,7 @@ IAppStateStore appState = new JsonAppStateStore(Path.Combine(dataRoot, "app-stat
 IPractitionerProfileStore profiles = new JsonPractitionerProfileStore(
     Path.Combine(dataRoot, "practitioner-profile.json"), new PractitionerProfile("", "", "", "", "", ""));
 var reportRenderer = new SkiaReadingReportRenderer();
+var backups = new ZipApplicationBackupService(dataRoot);
 
 try
 {
@@ -60,6 +61,10 @@ try
         "revenue-monthly" => await new GetMonthlyRevenueUseCase(practice).ExecuteAsync(int.Parse(Optional(1) ?? "12")),
         "report-export" => await ExportReportAsync(),
         "report-preview" => await PreviewReportAsync(),
+        "backup-create" => await new CreateBackupUseCase(backups).ExecuteAsync(args[1]),
+        "backup-restore" => await new RestoreBackupUseCase(backups).ExecuteAsync(args[1], args[2]),
+        "backup-portable-create" => await backups.CreatePortableBackupAsync(args[1], args[2]),
+        "backup-portable-restore" => await backups.RestorePortableBackupAsync(args[1], args[2], args[3]),
         "profile" => profiles.Load(),
         "profile-save" => Then(() => profiles.Save(Read<PractitionerProfile>(1)), profiles.Load),
         "settings" => Settings(),
