@@ -1,8 +1,5 @@
 /*
- * The console start: creates the stores over the data root (FORTUNEKIT_DATA, else
- * LocalApplicationData/FortuneKit), initialises both stores and runs one command per use case,
- * printing its result as indented JSON. With no command it takes the startup route. A failure
- * prints its message on stderr and exits 1.
+ * The console start: runs one command per use case over the data root and prints its result as JSON.
  */
 using System.Text.Encodings.Web;
 using System.Text.Json;
@@ -32,6 +29,9 @@ IPractitionerProfileStore profiles = new JsonPractitionerProfileStore(
     Path.Combine(dataRoot, "practitioner-profile.json"), new PractitionerProfile("", "", "", "", "", ""));
 var reportRenderer = new SkiaReadingReportRenderer();
 var backups = new ZipApplicationBackupService(dataRoot);
+var localModel = new OllamaChatClient(
+    Environment.GetEnvironmentVariable("FORTUNEKIT_AI_URL") is { Length: > 0 } url ? url : "http://localhost:11434",
+    Environment.GetEnvironmentVariable("FORTUNEKIT_AI_MODEL") is { Length: > 0 } model ? model : "gemma3");
 
 try
 {
@@ -46,8 +46,7 @@ try
         "customer-update" => await new UpdateCustomerUseCase(customers).ExecuteAsync(Read<UpdateCustomerRequest>(1)),
         "customer-delete" => await DeletedAsync(new DeleteCustomerUseCase(customers).ExecuteAsync(args[1])),
         "customer-get" => await new GetCustomerUseCase(customers).ExecuteAsync(args[1]),
-        "customer-search" => await new SearchCustomersUseCase(customers).ExecuteAsync(
-            Optional(1) is null ? new CustomerSearchQuery() : Read<CustomerSearchQuery>(1)),
+        "customer-search" => await new SearchCustomersUseCase(customers).ExecuteAsync(Read(1, new CustomerSearchQuery())),
         "session-create" => await new CreateReadingSessionUseCase(customers).ExecuteAsync(Read<CreateReadingSessionRequest>(1)),
         "session-list" => await new ListReadingSessionsUseCase(customers).ExecuteAsync(Optional(1) ?? "", int.Parse(Optional(2) ?? "100")),
         "session-page" => await new ListReadingSessionsUseCase(customers).ExecutePageAsync(args[1], int.Parse(args[2]), int.Parse(args[3])),
@@ -55,8 +54,7 @@ try
         "appointment-update" => await new UpdateAppointmentUseCase(practice).ExecuteAsync(Read<UpdateAppointmentRequest>(1)),
         "appointment-delete" => await DeletedAsync(new DeleteAppointmentUseCase(practice).ExecuteAsync(args[1])),
         "appointment-list" => await new ListAppointmentsUseCase(practice).ExecuteAsync(int.Parse(Optional(1) ?? "50")),
-        "appointment-search" => await new ListAppointmentsUseCase(practice).SearchAsync(
-            Optional(1) is null ? new AppointmentSearchQuery() : Read<AppointmentSearchQuery>(1)),
+        "appointment-search" => await new ListAppointmentsUseCase(practice).SearchAsync(Read(1, new AppointmentSearchQuery())),
         "revenue-summary" => await new GetRevenueSummaryUseCase(practice).ExecuteAsync(),
         "revenue-monthly" => await new GetMonthlyRevenueUseCase(practice).ExecuteAsync(int.Parse(Optional(1) ?? "12")),
         "report-export" => await ExportReportAsync(),
@@ -65,21 +63,27 @@ try
         "backup-restore" => await new RestoreBackupUseCase(backups).ExecuteAsync(args[1], args[2]),
         "backup-portable-create" => await backups.CreatePortableBackupAsync(args[1], args[2]),
         "backup-portable-restore" => await backups.RestorePortableBackupAsync(args[1], args[2], args[3]),
+        "polish" => await new PolishReadingTextUseCase(new OllamaTextPolisher(localModel)).ExecuteAsync(args[1]),
+        "ask" => await new AskAiAssistantUseCase(new OllamaAiChat(localModel)).ExecuteAsync(Read<AiChatRequest>(1)),
+        "social-post" => await new GenerateSocialPostUseCase(new OllamaSocialPostGenerator(localModel)).ExecuteAsync(Read<SocialPostRequest>(1)),
         "profile" => profiles.Load(),
         "profile-save" => Then(() => profiles.Save(Read<PractitionerProfile>(1)), profiles.Load),
         "settings" => Settings(),
-        "settings-set" => Then(() => SetSetting(args[1], args[2]), Settings),
+        "settings-set" => Then(
+            args[1] switch
+            {
+                "pdf-folder" => () => appState.SetLastPdfFolder(args[2]),
+                "ask-pdf-location" => () => appState.SetAskPdfLocationEachTime(bool.Parse(args[2])),
+                "report-theme" => () => appState.SetReportDesignThemeId(args[2]),
+                _ => throw new ArgumentException($"不明な設定です: {args[1]}"),
+            },
+            Settings),
         "first-run-reset" => Then(appState.ResetFirstRun, Settings),
         _ => throw new ArgumentException($"不明なコマンドです: {args[0]}"),
     };
 
     Console.WriteLine(JsonSerializer.Serialize(result, json));
     return 0;
-}
-catch (IndexOutOfRangeException)
-{
-    Console.Error.WriteLine("引数が足りません。README のコマンド例を参照してください。");
-    return 1;
 }
 catch (Exception exception)
 {
@@ -89,8 +93,8 @@ catch (Exception exception)
 
 string? Optional(int index) => args.Length > index ? args[index] : null;
 
-T Read<T>(int index) => JsonSerializer.Deserialize<T>(args[index], json)
-    ?? throw new ArgumentException("JSON が空です。");
+T Read<T>(int index, T? whenMissing = null) where T : class
+    => args.Length > index ? JsonSerializer.Deserialize<T>(args[index], json)! : whenMissing ?? throw new ArgumentException("JSON の引数が必要です。");
 
 async Task<object> DeletedAsync(Task deletion)
 {
@@ -113,19 +117,7 @@ object Settings() => new
     Themes = ReportDesignThemeCatalog.All,
 };
 
-void SetSetting(string key, string value)
-{
-    switch (key)
-    {
-        case "pdf-folder": appState.SetLastPdfFolder(value); break;
-        case "ask-pdf-location": appState.SetAskPdfLocationEachTime(bool.Parse(value)); break;
-        case "report-theme": appState.SetReportDesignThemeId(value); break;
-        default: throw new ArgumentException($"不明な設定です: {key}");
-    }
-}
-
-// A request without a profile or theme takes the stored ones; an empty folder takes the last PDF
-// folder, unless the settings ask for the location each time.
+// Fills the profile, theme and folder that a report request leaves out from the stored ones.
 ReportExportRequest ReadReportRequest()
 {
     var request = Read<ReportExportRequest>(1);
@@ -135,14 +127,10 @@ ReportExportRequest ReadReportRequest()
         DesignThemeId = request.DesignThemeId ?? appState.GetReportDesignThemeId(),
     };
 
-    if (!string.IsNullOrEmpty(request.OutputDirectory))
-    {
-        return request;
-    }
-
-    return appState.GetAskPdfLocationEachTime() || appState.GetLastPdfFolder() == ""
-        ? throw new ArgumentException("保存先フォルダ（outputDirectory）を指定してください。")
-        : request with { OutputDirectory = appState.GetLastPdfFolder() };
+    return !string.IsNullOrEmpty(request.OutputDirectory) ? request
+        : appState.GetAskPdfLocationEachTime() || appState.GetLastPdfFolder() == ""
+            ? throw new ArgumentException("保存先フォルダ（outputDirectory）を指定してください。")
+            : request with { OutputDirectory = appState.GetLastPdfFolder() };
 }
 
 async Task<ReportExportResultDto> ExportReportAsync()
@@ -156,15 +144,12 @@ async Task<List<string>> PreviewReportAsync()
 {
     var request = ReadReportRequest();
     var pages = await reportRenderer.RenderPagesAsync(request);
-    Directory.CreateDirectory(request.OutputDirectory);
-    var paths = pages.Select((_, index) => Path.GetFullPath(Path.Combine(request.OutputDirectory, $"page-{index + 1}.png"))).ToList();
-
-    for (var i = 0; i < pages.Count; i++)
+    var folder = Directory.CreateDirectory(request.OutputDirectory).FullName;
+    return pages.Select((page, index) =>
     {
-        File.WriteAllBytes(paths[i], pages[i]);
-    }
-
-    return paths;
+        File.WriteAllBytes(Path.Combine(folder, $"page-{index + 1}.png"), page);
+        return Path.Combine(folder, $"page-{index + 1}.png");
+    }).ToList();
 }
 
 async Task<object> StartupAsync()
@@ -187,6 +172,7 @@ async Task<object> StartupAsync()
         DatabaseFile = databaseFile,
         DatabaseExists = File.Exists(databaseFile),
         CustomerCount = await customers.CountAsync(),
+        LocalModelAvailable = await localModel.IsAvailableAsync(),
     };
 
     appState.MarkFirstRunCompleted();

@@ -1,6 +1,5 @@
 /*
- * Base of the repositories on the one SQLite database file: each call opens its own connection,
- * and every value travels as a parameter named $0, $1, ... in the order given.
+ * Base of the SQLite repositories: a connection per call, values as parameters $0, $1, ...
  */
 using Microsoft.Data.Sqlite;
 
@@ -10,13 +9,13 @@ public abstract class SqliteRepository(string connectionString)
 {
     protected async Task<int> ExecuteAsync(string sql, CancellationToken cancellationToken, params object?[] values)
     {
-        await using var connection = await OpenAsync(cancellationToken);
+        await using var connection = new SqliteConnection(connectionString);
         return await Command(connection, sql, values).ExecuteNonQueryAsync(cancellationToken);
     }
 
     protected async Task<List<T>> QueryAsync<T>(string sql, Func<SqliteDataReader, T> map, CancellationToken cancellationToken, params object?[] values)
     {
-        await using var connection = await OpenAsync(cancellationToken);
+        await using var connection = new SqliteConnection(connectionString);
         await using var reader = await Command(connection, sql, values).ExecuteReaderAsync(cancellationToken);
         var rows = new List<T>();
 
@@ -28,19 +27,13 @@ public abstract class SqliteRepository(string connectionString)
         return rows;
     }
 
-    // A NULL (a field left out of the request) reads back as an empty string.
+    // A NULL (a field the request left out) reads as "".
     protected static string Text(SqliteDataReader reader, int ordinal)
         => reader.IsDBNull(ordinal) ? "" : reader.GetString(ordinal);
 
-    private async Task<SqliteConnection> OpenAsync(CancellationToken cancellationToken)
-    {
-        var connection = new SqliteConnection(connectionString);
-        await connection.OpenAsync(cancellationToken);
-        return connection;
-    }
-
     private static SqliteCommand Command(SqliteConnection connection, string sql, object?[] values)
     {
+        connection.Open();
         var command = connection.CreateCommand();
         command.CommandText = sql;
 

@@ -1,8 +1,5 @@
 /*
- * Draws the reading report on A4 pages with SkiaSharp. One routine lays out every page; export
- * writes the pages into a PDF and preview encodes them as PNG images. SVG charts are drawn with
- * Svg.Skia, the reading text is wrapped by measured width and flows onto new pages, the colours
- * come from the design theme, and a trial report is stamped on every page.
+ * Draws the reading report's A4 pages once, into a PDF for export or as PNG images for preview.
  */
 using SkiaSharp;
 using Svg.Skia;
@@ -14,12 +11,12 @@ public sealed class SkiaReadingReportRenderer : IReadingReportExporter, IReading
     private const float Width = 595, Height = 842, Margin = 48, Bottom = Height - 72;
 
     // Ink, accent and paper colours of each ReportDesignThemeCatalog id.
-    private static readonly Dictionary<string, (SKColor Ink, SKColor Accent, SKColor Paper)> ThemeColors = new(StringComparer.OrdinalIgnoreCase)
+    private static readonly Dictionary<string, string> ThemeColors = new(StringComparer.OrdinalIgnoreCase)
     {
-        ["washi-classic"] = (SKColor.Parse("#1F2A44"), SKColor.Parse("#B8860B"), SKColor.Parse("#FBF7EE")),
-        ["sumi-mono"] = (SKColor.Parse("#111111"), SKColor.Parse("#808080"), SKColor.Parse("#FFFFFF")),
-        ["enji-elegant"] = (SKColor.Parse("#6B1A2B"), SKColor.Parse("#C9A227"), SKColor.Parse("#FFF8F3")),
-        ["ai-silver"] = (SKColor.Parse("#1B3A6B"), SKColor.Parse("#8C99A6"), SKColor.Parse("#F4F7FB")),
+        ["washi-classic"] = "#1F2A44 #B8860B #FBF7EE",
+        ["sumi-mono"] = "#111111 #808080 #FFFFFF",
+        ["enji-elegant"] = "#6B1A2B #C9A227 #FFF8F3",
+        ["ai-silver"] = "#1B3A6B #8C99A6 #F4F7FB",
     };
 
     // One title per ReportExportKind, in the order of the enum.
@@ -40,24 +37,19 @@ public sealed class SkiaReadingReportRenderer : IReadingReportExporter, IReading
         return Task.FromResult(new ReportExportResultDto(path, new FileInfo(path).Length, DateTimeOffset.Now, $"PDFを書き出しました: {path}"));
     }
 
-    // Pages are drawn at twice the PDF's point size, so that the preview stays readable.
     public Task<IReadOnlyList<byte[]>> RenderPagesAsync(ReportExportRequest request, CancellationToken cancellationToken = default)
     {
         var pages = new List<byte[]>();
-        using var bitmap = new SKBitmap((int)Width * 2, (int)Height * 2);
+        using var bitmap = new SKBitmap((int)Width, (int)Height);
         using var canvas = new SKCanvas(bitmap);
-
-        Draw(
-            request,
-            () => { canvas.ResetMatrix(); canvas.Scale(2); return canvas; },
-            () => pages.Add(bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray()));
-
+        Draw(request, () => canvas, () => pages.Add(bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray()));
         return Task.FromResult<IReadOnlyList<byte[]>>(pages);
     }
 
     private static void Draw(ReportExportRequest request, Func<SKCanvas> beginPage, Action endPage)
     {
-        var (ink, accent, paper) = ThemeColors[ReportDesignThemeCatalog.Normalize(request.DesignThemeId!)];
+        var colors = ThemeColors[ReportDesignThemeCatalog.Normalize(request.DesignThemeId!)].Split(' ').Select(SKColor.Parse).ToArray();
+        var (ink, accent, paper) = (colors[0], colors[1], colors[2]);
         var profile = request.Profile ?? new PractitionerProfile("", "", "", "", "", "");
         var brandColor = SKColor.TryParse(profile.AccentColorHex, out var color) ? color : accent;
         var typeface = SKFontManager.Default.MatchCharacter('鑑') ?? SKTypeface.Default;
@@ -80,25 +72,25 @@ public sealed class SkiaReadingReportRenderer : IReadingReportExporter, IReading
                 return;
             }
 
-            Text(canvas, $"{profile.PractitionerName}  {profile.Contact}", Margin, Bottom + 24, 8, ink);
-            Text(canvas, profile.Disclaimer, Margin, Bottom + 38, 8, SKColors.Gray);
+            Text($"{profile.PractitionerName}  {profile.Contact}", Margin, Bottom + 24, 8, ink);
+            Text(profile.Disclaimer, Margin, Bottom + 38, 8, SKColors.Gray);
 
             if (request.IsTrial)
             {
                 canvas.Save();
                 canvas.RotateDegrees(-30, Width / 2, Height / 2);
-                Text(canvas, "体験版 TRIAL", Width / 2 - 150, Height / 2, 48, SKColors.Red.WithAlpha(90));
+                Text("体験版 TRIAL", Width / 2 - 150, Height / 2, 48, SKColors.Red.WithAlpha(90));
                 canvas.Restore();
             }
 
             endPage();
         }
 
-        void Text(SKCanvas target, string? text, float x, float baseline, float size, SKColor textColor)
+        void Text(string? text, float x, float baseline, float size, SKColor textColor)
         {
             using var font = new SKFont(typeface, size);
             paint.Color = textColor;
-            target.DrawText(text ?? "", x, baseline, font, paint);
+            canvas!.DrawText(text ?? "", x, baseline, font, paint);
         }
 
         void Line(string? text, float size, SKColor textColor)
@@ -108,14 +100,19 @@ public sealed class SkiaReadingReportRenderer : IReadingReportExporter, IReading
                 NewPage();
             }
 
-            Text(canvas!, text, Margin, y + size, size, textColor);
+            Text(text, Margin, y + size, size, textColor);
             y += size * 1.6f;
         }
 
         void Svg(string svgText)
         {
             using var svg = SKSvg.CreateFromSvg(svgText);
-            var bounds = svg.Picture!.CullRect;
+
+            if (svg.Picture is not { CullRect: { IsEmpty: false } bounds })
+            {
+                return;
+            }
+
             var scale = Math.Min((Width - 2 * Margin) / bounds.Width, 260 / bounds.Height);
 
             if (y + bounds.Height * scale > Bottom)

@@ -1,7 +1,5 @@
 /*
- * Backs up the whole data root as one zip. The portable backup is the same zip encrypted with
- * AES-GCM under a key derived from the recovery password (PBKDF2-SHA256, random salt), stored as
- * salt, nonce, tag and cipher text; a wrong password is refused before anything is written.
+ * Backs up the data root as a zip; the portable backup is that zip encrypted under a recovery password.
  */
 using System.IO.Compression;
 using System.Security.Cryptography;
@@ -10,10 +8,11 @@ namespace FortuneKit.Application.Operations;
 
 public sealed class ZipApplicationBackupService(string dataRoot) : IApplicationBackupService, IPortableApplicationBackupService
 {
-    private const int SaltSize = 16, NonceSize = 12, TagSize = 16;
+    // A portable backup holds the salt, the nonce, the tag and then the cipher text.
+    private const int SaltSize = 16, NonceSize = 12, TagSize = 16, HeaderSize = SaltSize + NonceSize + TagSize;
 
     public Task<BackupResultDto> CreateBackupAsync(string destinationDirectory, CancellationToken cancellationToken = default)
-        => WriteAsync(destinationDirectory, "zip", Zip(), cancellationToken);
+        => Task.FromResult(Write(destinationDirectory, "zip", Zip()));
 
     public Task<BackupResultDto> RestoreBackupAsync(string backupPath, string restoreDirectory, CancellationToken cancellationToken = default)
         => Task.FromResult(Extract(File.ReadAllBytes(backupPath), restoreDirectory));
@@ -21,38 +20,32 @@ public sealed class ZipApplicationBackupService(string dataRoot) : IApplicationB
     public Task<BackupResultDto> CreatePortableBackupAsync(string destinationDirectory, string recoveryPassword, CancellationToken cancellationToken = default)
     {
         var zip = Zip();
-        var salt = RandomNumberGenerator.GetBytes(SaltSize);
-        var nonce = RandomNumberGenerator.GetBytes(NonceSize);
-        var tag = new byte[TagSize];
-        var cipher = new byte[zip.Length];
-
-        using (var aes = new AesGcm(Key(recoveryPassword, salt), TagSize))
-        {
-            aes.Encrypt(nonce, zip, cipher, tag);
-        }
-
-        return WriteAsync(destinationDirectory, "fkbackup", [.. salt, .. nonce, .. tag, .. cipher], cancellationToken);
+        var backup = new byte[HeaderSize + zip.Length];
+        RandomNumberGenerator.Fill(backup.AsSpan(0, SaltSize + NonceSize));
+        using var aes = new AesGcm(Key(recoveryPassword, backup), TagSize);
+        aes.Encrypt(backup.AsSpan(SaltSize, NonceSize), zip, backup.AsSpan(HeaderSize), backup.AsSpan(SaltSize + NonceSize, TagSize));
+        return Task.FromResult(Write(destinationDirectory, "fkbackup", backup));
     }
 
     public Task<BackupResultDto> RestorePortableBackupAsync(string backupPath, string targetDataRoot, string recoveryPassword, CancellationToken cancellationToken = default)
     {
-        var data = File.ReadAllBytes(backupPath);
-        var zip = new byte[data.Length - SaltSize - NonceSize - TagSize];
+        var backup = File.ReadAllBytes(backupPath);
+        var zip = new byte[backup.Length - HeaderSize];
 
         try
         {
-            using var aes = new AesGcm(Key(recoveryPassword, data[..SaltSize]), TagSize);
-            aes.Decrypt(data.AsSpan(SaltSize, NonceSize), data.AsSpan(SaltSize + NonceSize + TagSize), data.AsSpan(SaltSize + NonceSize, TagSize), zip);
+            using var aes = new AesGcm(Key(recoveryPassword, backup), TagSize);
+            aes.Decrypt(backup.AsSpan(SaltSize, NonceSize), backup.AsSpan(HeaderSize), backup.AsSpan(SaltSize + NonceSize, TagSize), zip);
         }
         catch (CryptographicException)
         {
-            throw new InvalidOperationException("復元用パスワードが違うか、バックアップが壊れています。何も復元していません。");
+            throw new InvalidOperationException("復元用パスワードが違うか、バックアップが壊れています。");
         }
 
         return Task.FromResult(Extract(zip, targetDataRoot));
     }
 
-    // The stores open a connection per call and close it, so the database file is complete here.
+    // The stores close their connection after each call, so the database file is complete here.
     private byte[] Zip()
     {
         using var buffer = new MemoryStream();
@@ -60,14 +53,13 @@ public sealed class ZipApplicationBackupService(string dataRoot) : IApplicationB
         return buffer.ToArray();
     }
 
-    private static byte[] Key(string password, byte[] salt)
-        => Rfc2898DeriveBytes.Pbkdf2(password, salt, 200_000, HashAlgorithmName.SHA256, 32);
+    private static byte[] Key(string password, byte[] backup)
+        => Rfc2898DeriveBytes.Pbkdf2(password, backup[..SaltSize], 200_000, HashAlgorithmName.SHA256, 32);
 
-    private static async Task<BackupResultDto> WriteAsync(string directory, string extension, byte[] content, CancellationToken cancellationToken)
+    private static BackupResultDto Write(string directory, string extension, byte[] content)
     {
-        Directory.CreateDirectory(directory);
-        var path = Path.GetFullPath(Path.Combine(directory, $"fortunekit-backup-{DateTime.Now:yyyyMMdd-HHmmss}.{extension}"));
-        await File.WriteAllBytesAsync(path, content, cancellationToken);
+        var path = Path.Combine(Directory.CreateDirectory(directory).FullName, $"fortunekit-backup-{DateTime.Now:yyyyMMdd-HHmmss}.{extension}");
+        File.WriteAllBytes(path, content);
         return new BackupResultDto(path, content.Length, DateTimeOffset.Now, $"バックアップを作成しました: {path}");
     }
 

@@ -1,6 +1,5 @@
 /*
- * Immutable records carrying appointment search, create and update input, with defaults giving an
- * empty keyword and a 100-item page from offset 0, as the customer requests do.
+ * Immutable appointment search, create and update input, in the style of the customer requests.
  */
 namespace FortuneKit.Application.Practice;
 

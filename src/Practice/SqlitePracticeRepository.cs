@@ -1,20 +1,16 @@
 /*
- * Keeps appointments in a table of the SQLite database. Times are stored in UTC so that they sort
- * and compare as text, and come back in local time. Upcoming means scheduled at or after now,
- * soonest first; revenue months are local calendar months.
+ * Appointments and revenue in a table of the SQLite database; times are stored in UTC.
  */
 namespace FortuneKit.Application.Practice;
 
 public sealed class SqlitePracticeRepository(string connectionString) : SqliteRepository(connectionString), IPracticeRepository
 {
-    private const string Columns = "id, customer_name, scheduled_at, fee, theme, status, memo";
-
     public Task InitializeAsync(CancellationToken cancellationToken = default)
-        => ExecuteAsync($"CREATE TABLE IF NOT EXISTS appointments ({Columns}, PRIMARY KEY (id))", cancellationToken);
+        => ExecuteAsync("CREATE TABLE IF NOT EXISTS appointments (id PRIMARY KEY, customer_name, scheduled_at, fee, theme, status, memo)", cancellationToken);
 
     public Task<AppointmentDto> CreateAsync(CreateAppointmentRequest request, CancellationToken cancellationToken = default)
         => SaveAsync(
-            $"INSERT INTO appointments ({Columns}) VALUES ($0, $1, $2, $3, $4, $5, $6)",
+            "INSERT INTO appointments VALUES ($0, $1, $2, $3, $4, $5, $6)",
             new AppointmentDto(Guid.NewGuid().ToString(), request.CustomerName, request.ScheduledAt, request.Fee, request.Theme, request.Status, request.Memo),
             cancellationToken);
 
@@ -67,7 +63,7 @@ public sealed class SqlitePracticeRepository(string connectionString) : SqliteRe
 
     private async Task<IReadOnlyList<AppointmentDto>> ListAsync(string whereAndOrder, CancellationToken cancellationToken, params object?[] values)
         => await QueryAsync(
-            $"SELECT {Columns} FROM appointments {whereAndOrder}",
+            $"SELECT * FROM appointments {whereAndOrder}",
             reader => new AppointmentDto(
                 reader.GetString(0), Text(reader, 1), reader.GetDateTimeOffset(2).ToLocalTime(), reader.GetInt32(3),
                 Text(reader, 4), Text(reader, 5), Text(reader, 6)),

@@ -1,8 +1,5 @@
 /*
- * Persists the startup and export settings as indented JSON using web defaults (camelCase names),
- * in the manner of JsonPractitionerProfileStore: a missing, unreadable or malformed file reads as
- * the defaults, and every change rewrites the whole file. The theme id is stored through
- * ReportDesignThemeCatalog.Normalize.
+ * Persists the startup and export settings as JSON, in the manner of JsonPractitionerProfileStore.
  */
 using System.Text.Json;
 using FortuneKit.Application.Operations;
@@ -30,25 +27,17 @@ public sealed class JsonAppStateStore(string path) : IAppStateStore
     public void SetReportDesignThemeId(string themeId)
         => Save(Load() with { ReportDesignThemeId = ReportDesignThemeCatalog.Normalize(themeId) });
 
+    // A missing or malformed file reads as the defaults.
     private AppState Load()
     {
         try
         {
-            if (File.Exists(path))
-            {
-                var state = JsonSerializer.Deserialize<AppState>(File.ReadAllText(path), Options);
-
-                if (state is not null)
-                {
-                    return state;
-                }
-            }
+            return JsonSerializer.Deserialize<AppState>(File.ReadAllText(path), Options) ?? new AppState();
         }
         catch
         {
+            return new AppState();
         }
-
-        return new AppState();
     }
 
     private void Save(AppState state)

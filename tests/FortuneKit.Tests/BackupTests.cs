@@ -1,6 +1,5 @@
 /*
- * Plain and portable backups through ZipApplicationBackupService, restored into empty folders and
- * read back with SqliteCustomerRepository.
+ * Plain and portable backups, restored and read back.
  */
 using FortuneKit.Application.Customers;
 using FortuneKit.Application.Operations;
@@ -9,36 +8,22 @@ namespace FortuneKit.Tests;
 
 public sealed class BackupTests : DataRootTest
 {
-    private readonly ZipApplicationBackupService _backups;
-
-    public BackupTests()
-    {
-        var data = Path.Combine(Root, "data");
-        var customers = new SqliteCustomerRepository($"Data Source={Path.Combine(Directory.CreateDirectory(data).FullName, "fortunekit.db")};Pooling=False");
-        customers.InitializeAsync().Wait();
-        customers.CreateAsync(new("Hanako", "hanako", new(1990, 4, 1), null, default, "", "")).Wait();
-        _backups = new ZipApplicationBackupService(data);
-    }
-
-    private async Task<int> CustomersIn(string dataRoot)
-        => (await new SqliteCustomerRepository($"Data Source={Path.Combine(dataRoot, "fortunekit.db")};Pooling=False").SearchAsync(new())).Count;
-
     [Fact]
-    public async Task PlainBackupRestoresTheCustomers()
+    public async Task BackupsRestoreTheCustomersAndTheWrongPasswordIsRefused()
     {
-        var backup = await new CreateBackupUseCase(_backups).ExecuteAsync(Path.Combine(Root, "backups"));
-        var restored = await new RestoreBackupUseCase(_backups).ExecuteAsync(backup.OutputPath, Path.Combine(Root, "restored"));
-        Assert.Equal(1, await CustomersIn(restored.OutputPath));
-    }
+        var customers = new SqliteCustomerRepository(ConnectionString);
+        await customers.InitializeAsync();
+        await customers.CreateAsync(new("Hanako", "", default, null, default, "", ""));
+        var backups = new ZipApplicationBackupService(Root);
+        async Task<string> OnlyCustomerIn(BackupResultDto restored)
+            => (await new SqliteCustomerRepository($"Data Source={restored.OutputPath}/fortunekit.db").SearchAsync(new())).Single().DisplayName;
 
-    [Fact]
-    public async Task PortableBackupNeedsItsPassword()
-    {
-        var backup = await _backups.CreatePortableBackupAsync(Path.Combine(Root, "backups"), "合言葉");
-        await Assert.ThrowsAsync<InvalidOperationException>(() => _backups.RestorePortableBackupAsync(backup.OutputPath, Path.Combine(Root, "wrong"), "違う"));
-        Assert.False(Directory.Exists(Path.Combine(Root, "wrong")));
+        var plain = await new CreateBackupUseCase(backups).ExecuteAsync(Root + "/backups");
+        Assert.Equal("Hanako", await OnlyCustomerIn(await new RestoreBackupUseCase(backups).ExecuteAsync(plain.OutputPath, Root + "/plain")));
 
-        var restored = await _backups.RestorePortableBackupAsync(backup.OutputPath, Path.Combine(Root, "restored"), "合言葉");
-        Assert.Equal(1, await CustomersIn(restored.OutputPath));
+        var portable = await backups.CreatePortableBackupAsync(Root + "/backups", "pass");
+        await Assert.ThrowsAsync<InvalidOperationException>(() => backups.RestorePortableBackupAsync(portable.OutputPath, Root + "/wrong", "wrong"));
+        Assert.False(Directory.Exists(Root + "/wrong"));
+        Assert.Equal("Hanako", await OnlyCustomerIn(await backups.RestorePortableBackupAsync(portable.OutputPath, Root + "/portable", "pass")));
     }
 }

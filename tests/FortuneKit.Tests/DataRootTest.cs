@@ -1,6 +1,5 @@
 /*
- * Gives each test a data root in a new temporary folder, deleted when the test ends, and runs the
- * built start over it.
+ * A temporary data root for each test, and the built start run over it.
  */
 using System.Diagnostics;
 
@@ -8,13 +7,13 @@ namespace FortuneKit.Tests;
 
 public abstract class DataRootTest : IDisposable
 {
-    protected string Root { get; } = Directory.CreateTempSubdirectory("fortunekit-").FullName;
+    protected string Root { get; } = Directory.CreateTempSubdirectory().FullName;
 
-    protected string ConnectionString => $"Data Source={Path.Combine(Root, "fortunekit.db")};Pooling=False";
+    protected string ConnectionString => $"Data Source={Root}/fortunekit.db;Pooling=False";
 
     protected (int ExitCode, string Output) Run(params string[] args)
     {
-        var start = new ProcessStartInfo("dotnet", [Path.Combine(AppContext.BaseDirectory, "FortuneKit.dll"), .. args])
+        var start = new ProcessStartInfo("dotnet", [AppContext.BaseDirectory + "FortuneKit.dll", .. args])
         {
             RedirectStandardOutput = true,
             RedirectStandardError = true,

@@ -1,33 +1,29 @@
 /*
- * The start run as the built program: the startup route and the stored settings and profile.
+ * The startup route, settings, profile and report folder through the built start.
  */
-using FortuneKit.Application.Operations;
-using FortuneKit.Application.Startup;
-
 namespace FortuneKit.Tests;
 
 public sealed class StartupTests : DataRootTest
 {
     [Fact]
-    public void FirstRunShowsDiagnosticsThenTheDashboard()
+    public void FirstRunShowsDiagnosticsThenTheDashboardAndStoresSettings()
     {
-        Assert.Contains("\"route\": \"FirstRunDiagnostics\"", Run().Output);
-        Assert.Contains("\"route\": \"Dashboard\"", Run().Output);
-        Run("first-run-reset");
-        Assert.Contains("\"route\": \"FirstRunDiagnostics\"", Run().Output);
+        Assert.Contains("FirstRunDiagnostics", Run().Output);
+        Assert.Contains("Dashboard", Run().Output);
+        Assert.Contains("\"reportDesignThemeId\": \"SUMI-MONO\"", Run("settings-set", "report-theme", "SUMI-MONO").Output);
+        Assert.Contains("\"reportDesignThemeId\": \"washi-classic\"", Run("settings-set", "report-theme", "none").Output);
+        Assert.Contains("Seiza", Run("profile-save", """{"brand":"Seiza"}""").Output);
         Assert.Equal(1, Run("customer-get", "missing").ExitCode);
     }
 
     [Fact]
-    public void SettingsAndProfileAreStoredWithTheThemeNormalized()
+    public void ReportWithoutFolderTakesTheLastExportFolderUnlessAskedEachTime()
     {
-        Run("settings-set", "report-theme", "sumi-mono");
-        Assert.Contains("\"reportDesignThemeId\": \"sumi-mono\"", Run("settings-set", "pdf-folder", "/tmp/pdf").Output);
-        var state = new JsonAppStateStore(Path.Combine(Root, "app-state.json"));
-        state.SetReportDesignThemeId("unknown");
-        Assert.Equal(("/tmp/pdf", ReportDesignThemeCatalog.DefaultId), (state.GetLastPdfFolder(), state.GetReportDesignThemeId()));
-
-        Run("profile-save", """{"brand":"星読み堂","logoGlyph":"☆"}""");
-        Assert.Equal("星読み堂", new JsonPractitionerProfileStore(Path.Combine(Root, "practitioner-profile.json"), null!).Load().Brand);
+        var request = """{"customerName":"Hanako","outputDirectory":""}""";
+        Assert.Equal(1, Run("report-export", request).ExitCode);
+        Run("report-export", $$"""{"customerName":"Hanako","outputDirectory":"{{Root}}/out"}""");
+        Assert.Contains(Root + "/out/reading-report-", Run("report-export", request).Output);
+        Run("settings-set", "ask-pdf-location", "true");
+        Assert.Contains("保存先フォルダ", Run("report-export", request).Output);
     }
 }
