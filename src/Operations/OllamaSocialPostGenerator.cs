@@ -17,9 +17,9 @@ public sealed class OllamaSocialPostGenerator(OllamaChatClient client) : ISocial
         var tail = answer is null ? "\n" + hashtags : "";
         var notes = new List<string>();
 
-        foreach (var term in (request.ForbiddenTerms ?? []).Where(term => term.Length > 0 && (body + tail).Contains(term)))
+        foreach (var term in (request.ForbiddenTerms ?? []).Where(term => term.Length > 0 && (body.Contains(term) || tail.Contains(term))))
         {
-            while ((body + tail).Contains(term))
+            while (body.Contains(term) || tail.Contains(term))
             {
                 (body, tail) = (body.Replace(term, ""), tail.Replace(term, ""));
             }
