@@ -147,8 +147,9 @@ async Task<List<string>> PreviewReportAsync()
     var folder = Directory.CreateDirectory(request.OutputDirectory).FullName;
     return pages.Select((page, index) =>
     {
-        File.WriteAllBytes(Path.Combine(folder, $"page-{index + 1}.png"), page);
-        return Path.Combine(folder, $"page-{index + 1}.png");
+        var path = Path.Combine(folder, $"page-{index + 1}.png");
+        File.WriteAllBytes(path, page);
+        return path;
     }).ToList();
 }
 
