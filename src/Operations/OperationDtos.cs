@@ -1,6 +1,3 @@
-using System;
-using System.Collections.Generic;
-
 namespace FortuneKit.Application.Operations;
 
 /// <summary>One displayable row in a reading (for on-screen summary).</summary>
